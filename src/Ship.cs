@@ -58,9 +58,9 @@ public class Ship : MonoBehaviour {
 			if (Network.isServer)
 			{
 				if (value)
-					networkView.RPC("SetPlayer", RPCMode.OthersBuffered, value.networkView.viewID);
+					networkView.RPC("SetPlayer", RPCMode.AllBuffered, value.networkView.viewID);
 				else
-					networkView.RPC("SetPlayer", RPCMode.OthersBuffered, NetworkViewID.unassigned);
+					networkView.RPC("SetPlayer", RPCMode.AllBuffered, NetworkViewID.unassigned);
 			}
 		}
 	}

@@ -80,6 +80,7 @@ public static class Scenes
         GameObject child = new GameObject(name);
         child.transform.parent = parent.transform;
         child.transform.localPosition = localPosition;
+        child.transform.localRotation = Quaternion.identity;
         if (colliderSize > 0)
         {
             child.AddComponent<BoxCollider>().size = Vector3.one * colliderSize;
@@ -149,6 +150,7 @@ public static class Scenes
     {
         CapitalShip capitalShip = MakeShip<CapitalShip>("Capital Ship", 300, 300, new Vector3(8, 3, 16));
         capitalShip.maxSpeed = 20;
+        capitalShip.rigidbody.mass = 5;
         capitalShip.rigidbody.angularDrag = 2;
         BeamWeapon beam = Child(AddTurret(capitalShip.gameObject, "Beam Turret", new Vector3(0, 1, 4), 0).gameObject, "Beam", Vector3.zero, 0).AddComponent<BeamWeapon>();
         GameObject beamPrefab = Prefab("Beam");

@@ -104,6 +104,7 @@ namespace UnityEngine {
             isMessageQueueRunning = sendingEnabled = true;
             player = new NetworkPlayer(0);
             nextPlayer = 1;
+            levelPrefix = 0;
             MasterServer.registeredHosts.Clear();
         }
 

@@ -148,7 +148,7 @@ public static class Scenes
 
     private static GameObject MakeCapitalShip()
     {
-        CapitalShip capitalShip = MakeShip<CapitalShip>("Capital Ship", 300, 300, new Vector3(8, 3, 16));
+        CapitalShip capitalShip = MakeShip<CapitalShip>("Capital Ship", 500, 300, new Vector3(8, 3, 16));
         capitalShip.maxSpeed = 20;
         capitalShip.rigidbody.mass = 5;
         capitalShip.rigidbody.angularDrag = 2;

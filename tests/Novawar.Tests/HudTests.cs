@@ -28,15 +28,15 @@ public class HudTests
         Assert.True(World.Shows("[box] Engines 50") && World.Shows("[box] Sensors 0"));
         Assert.True(World.Shows("[texture]"));
         Assert.Equal(824, Camera.main.pixelRect.width);
-        World.Find<Hud>().panelLeft = true;
-        World.Wait(0.1f);
-        Assert.Equal(200, Camera.main.pixelRect.x);
         World.Do("mouse 900 542");
         Assert.True(World.Shows("[box] 1."));
         World.Do("click 2. Missiles", "mouse 412 600", "mousedown 0");
         World.Wait(0.1f);
         Assert.NotEmpty(Object.FindObjectsOfType(typeof(Projectile)));
         Assert.True(World.Shows("[toggle on] 2. Missiles *"));
+        World.Find<Hud>().panelLeft = true;
+        World.Wait(0.1f);
+        Assert.Equal(200, Camera.main.pixelRect.x);
     }
 
     [Fact]

@@ -22,10 +22,12 @@ public class HudTests
     {
         GameObject ship = HostWithFighter();
         Assert.True(World.Shows("[box] Engines 100") && World.Shows("[box] Hull 100"));
-        ship.transform.Find("Engine").GetComponent<DamageTaker>().Health = 25;
+        ship.transform.Find("Engine").GetComponent<DamageTaker>().Health = 0;
         ship.transform.Find("Sensor").GetComponent<DamageTaker>().Health = 0;
+        ship.transform.Find("Gyro").GetComponent<DamageTaker>().Health = 25;
         World.Wait(0.6f);
-        Assert.True(World.Shows("[box] Engines 50") && World.Shows("[box] Sensors 0"));
+        Assert.True(World.Shows("[box] Engines 0") && World.Shows("[box] Sensors 0") && World.Shows("[box] Gyros 50"));
+        Assert.False(ship.transform.Find("Engine").gameObject.activeInHierarchy);
         Assert.True(World.Shows("[texture]"));
         Assert.Equal(824, Camera.main.pixelRect.width);
         World.Do("mouse 900 542");

@@ -8,7 +8,7 @@ namespace UnityEngine {
         public string text;
         public GUIContent(string text) { this.text = text; }
     }
-    public class RectOffset { public int left, right, top = 4, bottom; }
+    public class RectOffset { public int left, top = 4; }
     public class GUIStyleState { public Color textColor; }
     public class GUIStyle {
         public RectOffset overflow = new RectOffset(), padding = new RectOffset(), margin = new RectOffset();

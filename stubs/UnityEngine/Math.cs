@@ -90,7 +90,6 @@ namespace UnityEngine {
             float angle = Angle(from, to);
             return angle < 1e-4f ? to : Slerp(from, to, Mathf.Min(1, maxDegreesDelta / angle));
         }
-        public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards) {
             Vector3 f = forward.normalized;
             if (f == Vector3.zero) return identity;

@@ -18,18 +18,12 @@ namespace UnityEngine {
     public struct NetworkPlayer {
         internal int id;
         internal NetworkPlayer(int id) { this.id = id; }
-        public static bool operator ==(NetworkPlayer a, NetworkPlayer b) { return a.id == b.id; }
-        public static bool operator !=(NetworkPlayer a, NetworkPlayer b) { return a.id != b.id; }
-        public override string ToString() { return id.ToString(); }
     }
 
     public struct NetworkViewID {
         internal int id, owner;
         internal NetworkViewID(int id, int owner) { this.id = id; this.owner = owner; }
         public static NetworkViewID unassigned { get { return new NetworkViewID(); } }
-        public static bool operator ==(NetworkViewID a, NetworkViewID b) { return a.id == b.id; }
-        public static bool operator !=(NetworkViewID a, NetworkViewID b) { return a.id != b.id; }
-        public override string ToString() { return "AllocatedID: " + id; }
     }
 
     public struct NetworkMessageInfo { }
@@ -90,7 +84,8 @@ namespace UnityEngine {
         static int levelPrefix, sceneViews, allocated, maxConnections, nextPlayer = 1;
         static bool sendingEnabled = true, connectFailed;
 
-        public static bool isServer, isClient;
+        public static bool isServer;
+        static bool isClient;
         public static bool isMessageQueueRunning = true;
         public static string incomingPassword = string.Empty;
         public static NetworkPlayer player;

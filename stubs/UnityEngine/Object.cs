@@ -27,10 +27,6 @@ namespace UnityEngine {
         public static bool operator !=(Object a, Object b) { return !(a == b); }
         public static implicit operator bool(Object o) { return o != null; }
 
-        public static Object Instantiate(Object original) {
-            Transform t = original is GameObject ? ((GameObject)original).transform : ((Component)original).transform;
-            return Instantiate(original, t.position, t.rotation);
-        }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
             return StandIn.Clone(original, position, rotation, null);
         }
@@ -64,7 +60,6 @@ namespace UnityEngine {
             components.Add(new Transform { gameObject = this });
             StandIn.objects.Add(this);
         }
-        public GameObject() : this("New Game Object") { }
 
         public Transform transform { get { return (Transform)components[0]; } }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
@@ -135,7 +130,6 @@ namespace UnityEngine {
         public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
         public T GetComponent<T>() where T : Component { return gameObject.GetComponent<T>(); }
         public T[] GetComponentsInChildren<T>() where T : Component { return gameObject.GetComponentsInChildren<T>(); }
-        public void SendMessage(string methodName, object value) { gameObject.SendMessage(methodName, value); }
         public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { gameObject.BroadcastMessage(methodName, value, options); }
     }
 
@@ -148,7 +142,7 @@ namespace UnityEngine {
         public void InvokeRepeating(string methodName, float time, float repeatRate) {
             StandIn.invokes.Add(new StandIn.Invocation { owner = this, method = methodName, next = Time.time + time, rate = repeatRate });
         }
-        public void StartCoroutine(IEnumerator routine) {
+        internal void StartCoroutine(IEnumerator routine) {
             if (routine.MoveNext()) StandIn.routines.Add(new KeyValuePair<MonoBehaviour, IEnumerator>(this, routine));
         }
     }

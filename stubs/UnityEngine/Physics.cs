@@ -9,7 +9,6 @@ namespace UnityEngine {
         public float mass = 1, drag, angularDrag = 0.05f;
         [NonSerialized] Vector3 force, torque;
 
-        public void AddForce(Vector3 f) { force += f; }
         public void AddRelativeForce(Vector3 f) { force += transform.rotation * f; }
         public void AddTorque(Vector3 t) { torque += t; }
         public Vector3 GetPointVelocity(Vector3 worldPoint) {
@@ -32,9 +31,8 @@ namespace UnityEngine {
     public class Collider : Component {
         public bool isTrigger;
         public bool enabled = true;
-        public Vector3 center;
         protected virtual Vector3 extents { get { return Vector3.zero; } }
-        public Bounds bounds { get { return new Bounds(transform.position + transform.rotation * center, extents * 2); } }
+        public Bounds bounds { get { return new Bounds(transform.position, extents * 2); } }
         public Rigidbody attachedRigidbody {
             get {
                 for (Transform t = transform; t != null; t = t.parent) if (t.rigidbody) return t.rigidbody;

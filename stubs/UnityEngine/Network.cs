@@ -278,9 +278,7 @@ namespace UnityEngine {
 
         public static Object Instantiate(Object prefab, Vector3 position, Quaternion rotation, int group) {
             GameObject source = prefab as GameObject ?? ((Component)prefab).gameObject;
-            int count = 0;
-            foreach (Transform t in source.GetComponentsInChildrenAll())
-                foreach (Component c in t.gameObject.components) if (c is NetworkView) count++;
+            int count = ViewsIn(source).Count;
             byte[] message = Message('I', w => {
                 w.Write(player.id); w.Write(source.name);
                 w.Write(position.x); w.Write(position.y); w.Write(position.z);
@@ -309,12 +307,18 @@ namespace UnityEngine {
             GameObject prefab = StandIn.objects.Find(go => go.name == name && !go.active && go.transform.parent == null);
             if (prefab == null) return entry;
             entry.spawned = (GameObject)StandIn.Clone(prefab, position, rotation, copy => {
-                int i = 0;
-                foreach (Transform t in copy.GetComponentsInChildrenAll())
-                    foreach (Component c in t.gameObject.components)
-                        if (c is NetworkView) ((NetworkView)c).viewID = new NetworkViewID(ids[i++], owner);
+                List<NetworkView> made = ViewsIn(copy);
+                for (int i = 0; i < made.Count; i++) made[i].viewID = new NetworkViewID(ids[i], owner);
             });
             return entry;
+        }
+
+        // the network views of an object and its children, in the same order on every peer
+        static List<NetworkView> ViewsIn(GameObject go) {
+            List<NetworkView> found = new List<NetworkView>();
+            foreach (Transform t in go.SelfAndDescendants())
+                foreach (Component c in t.gameObject.components) if (c is NetworkView) found.Add((NetworkView)c);
+            return found;
         }
 
         internal static void SendRPC(NetworkView view, string name, int mode, int target, object[] args) {
@@ -366,7 +370,7 @@ namespace UnityEngine {
             }
             if (view == null) return;
             foreach (Component c in view.gameObject.components.ToArray())
-                if (c is MonoBehaviour && StandIn.Method(c.GetType(), name) != null) StandIn.Call(c, name, args);
+                if (c is MonoBehaviour) StandIn.Call(c, name, args);
         }
 
         internal static void SendState() {
@@ -374,10 +378,7 @@ namespace UnityEngine {
             foreach (NetworkView v in new List<NetworkView>(views.Values)) {
                 if (v == null || !v.isMine || !v.gameObject.activeInHierarchy) continue;
                 MemoryStream data = new MemoryStream();
-                BitStream stream = new BitStream(new BinaryWriter(data), null);
-                foreach (Component c in v.gameObject.components.ToArray())
-                    if (c is MonoBehaviour && ((MonoBehaviour)c).started && StandIn.Method(c.GetType(), "OnSerializeNetworkView") != null)
-                        StandIn.Call(c, "OnSerializeNetworkView", stream, new NetworkMessageInfo());
+                Serialize(v, new BitStream(new BinaryWriter(data), null));
                 if (data.Length > 0) Spread(Message('S', w => { w.Write(v.viewID.id); w.Write(data.ToArray()); }));
             }
         }
@@ -385,10 +386,12 @@ namespace UnityEngine {
         static void ApplyState(BinaryReader r) {
             NetworkView v = NetworkView.Find(new NetworkViewID(r.ReadInt32(), 0));
             if (v == null || v.isMine) return;
-            BitStream stream = new BitStream(null, r);
+            Serialize(v, new BitStream(null, r));
+        }
+
+        static void Serialize(NetworkView v, BitStream stream) {
             foreach (Component c in v.gameObject.components.ToArray())
-                if (c is MonoBehaviour && ((MonoBehaviour)c).started && StandIn.Method(c.GetType(), "OnSerializeNetworkView") != null)
-                    StandIn.Call(c, "OnSerializeNetworkView", stream, new NetworkMessageInfo());
+                if (c is MonoBehaviour && ((MonoBehaviour)c).started) StandIn.Call(c, "OnSerializeNetworkView", stream, new NetworkMessageInfo());
         }
 
         static void DestroyView(int id) {

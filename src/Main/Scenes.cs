@@ -91,7 +91,7 @@ public static class Scenes
     private static Rigidbody MakeProjectile(string name, float damage, float timeToLive, bool physical, float burstRadius)
     {
         GameObject prefab = Prefab(name);
-        prefab.AddComponent<SphereCollider>();
+        prefab.AddComponent<SphereCollider>().radius = physical ? 1 : 0.5f; // a missile reaches up to the beam, which shoots it down
         Projectile projectile = prefab.AddComponent<Projectile>();
         projectile.damage = damage;
         projectile.timeToLive = timeToLive;
@@ -115,8 +115,8 @@ public static class Scenes
         turret.transform.localRotation = Quaternion.Euler(0, facing, 0);
         turret.AddComponent<DamageTaker>().m_maxHealth = 50;
         Turret t = turret.AddComponent<Turret>();
-        t.angleConstraintCw = facing + 120;
-        t.angleConstraintCcw = facing - 120;
+        t.angleConstraintCw = facing + 89; // Turret's check holds an arc under 90 degrees each side
+        t.angleConstraintCcw = facing - 89;
         return t;
     }
 
@@ -152,7 +152,7 @@ public static class Scenes
         capitalShip.maxSpeed = 20;
         capitalShip.rigidbody.mass = 5;
         capitalShip.rigidbody.angularDrag = 2;
-        BeamWeapon beam = Child(AddTurret(capitalShip.gameObject, "Beam Turret", new Vector3(0, 1, 4), 0).gameObject, "Beam", Vector3.zero, 0).AddComponent<BeamWeapon>();
+        BeamWeapon beam = Child(AddTurret(capitalShip.gameObject, "Beam Turret", new Vector3(0, 0.75f, 4), 0).gameObject, "Beam", Vector3.zero, 0).AddComponent<BeamWeapon>();
         GameObject beamPrefab = Prefab("Beam");
         beam.beamPrefab = beamPrefab.AddComponent<LineRenderer>();
         beam.rechargeTime = 2;

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -67,13 +68,20 @@ public class ShipTests
         World.Do("mouse 412 600");
         World.Wait(2);
         Fleet.PlaceUnderPointer(target);
+        Vector3 between = Vector3.Lerp(target.transform.position, World.Find<BeamWeapon>().transform.position, 0.5f);
+        Rigidbody missile = target.GetComponentsInChildren<ProjectileWeapon>().First(w => w.projectilePrefab.GetComponent<Projectile>().physical).projectilePrefab;
+        missile = (Rigidbody)Object.Instantiate(missile, new Vector3(between.x, 0, between.z), Quaternion.identity);
         World.Do("mousedown 0");
         World.Wait(0.5f);
+        Assert.False(missile);
         Assert.True(Fleet.Hull(target) < 100);
-        World.Do("mouseup 0");
+        Assert.Equal(300, Fleet.Hull(World.Find<CapitalShip>().gameObject));
+        World.Do("mouseup 0", "mouse 1000 100");
+        World.Wait(1.5f);
+        Assert.InRange(World.Find<BeamWeapon>().transform.parent.localRotation.eulerAngles.y, 80, 89);
         Assert.False(World.Shows("[label] Bob was destroyed by Ann"));
 
-        World.Do("click next level");
+        World.Do("mouse 412 600", "click next level");
         World.Wait(0.1f);
         World.Spawn("Fighter");
         target = Fleet.SpawnFor(bob, "Fighter");

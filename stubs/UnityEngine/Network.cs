@@ -18,6 +18,8 @@ namespace UnityEngine {
     public struct NetworkPlayer {
         internal int id;
         internal NetworkPlayer(int id) { this.id = id; }
+        public static bool operator ==(NetworkPlayer a, NetworkPlayer b) { return a.id == b.id; }
+        public static bool operator !=(NetworkPlayer a, NetworkPlayer b) { return a.id != b.id; }
     }
 
     public struct NetworkViewID {
@@ -26,7 +28,11 @@ namespace UnityEngine {
         public static NetworkViewID unassigned { get { return new NetworkViewID(); } }
     }
 
-    public struct NetworkMessageInfo { }
+    // the player who sent an RPC: the host takes it from the connection the message came on
+    public struct NetworkMessageInfo {
+        internal NetworkPlayer m_sender;
+        public NetworkPlayer sender { get { return m_sender; } }
+    }
 
     public class BitStream {
         BinaryWriter writer;
@@ -244,7 +250,7 @@ namespace UnityEngine {
                     buffer.Add(entry);
                     SendToClients(message, from.player);
                     break;
-                case 'R': Dispatch(message); break;
+                case 'R': BitConverter.GetBytes(from.player).CopyTo(message, 1); Dispatch(message); break;
                 case 'S': ApplyState(r); SendToClients(message, from.player); break;
                 case 'D': DestroyView(r.ReadInt32()); SendToClients(message, from.player); break;
                 case 'X':
@@ -355,11 +361,14 @@ namespace UnityEngine {
 
         static void Execute(byte[] message) {
             BinaryReader r = new BinaryReader(new MemoryStream(message));
-            r.ReadChar(); r.ReadInt32(); r.ReadInt32(); r.ReadInt32();
+            r.ReadChar();
+            NetworkMessageInfo info = new NetworkMessageInfo { m_sender = new NetworkPlayer(r.ReadInt32()) };
+            r.ReadInt32(); r.ReadInt32();
             NetworkView view = NetworkView.Find(new NetworkViewID(r.ReadInt32(), 0));
             string name = r.ReadString();
-            object[] args = new object[r.ReadInt32()];
-            for (int i = 0; i < args.Length; i++) {
+            object[] args = new object[r.ReadInt32() + 1];
+            args[args.Length - 1] = info;
+            for (int i = 0; i < args.Length - 1; i++) {
                 switch (r.ReadChar()) {
                     case 's': args[i] = r.ReadString(); break;
                     case 'i': args[i] = r.ReadInt32(); break;

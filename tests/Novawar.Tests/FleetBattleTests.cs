@@ -30,6 +30,7 @@ public class FleetBattleTests
         Assert.True(World.Shows("[label] Ann switched to team 2"));
         Assert.True(World.Shows("[label] Ann bought a Fighter"));
         Assert.True(Ann().currentShip.transform.position.z > 0);
+        Assert.Null(Fleet.SpawnFor(bob, "Capital Ship"));
         World.Do("hold F1");
         Assert.Equal("Team 2 | 0 / 500 | 200", World.Row("Team 2", 3));
     }

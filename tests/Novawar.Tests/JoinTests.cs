@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -71,7 +72,7 @@ public class JoinTests
         int port = FreePort();
         using (HostProgram host = new HostProgram())
         {
-            host.Do("click Host game", "type 1 Ann", "type 3 " + port, "click Add Asteroids (Deathmatch)", "type 5 2", "click Start");
+            host.Do("click Host game", "type 1 Ann", "type 3 " + port, "click Add Asteroids (Deathmatch)", "click Add Derelict (Fleet Battle)", "type 5 2", "click Start");
             Until(() => host.Printed("[button] SPAWN!"));
             Join(port, "Bob");
             Until(() => World.Shows("[label] Bob joined the game"));
@@ -80,6 +81,13 @@ public class JoinTests
             Until(() => World.Shows("[box] Ann") && World.Shows("[box] Bob"));
             host.Do("hold F1");
             Until(() => host.Printed("[box] Bob"));
+
+            // the host's scoreboard names a player this client does not know: the entries after it still read right
+            UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectsOfType(typeof(Player)).Cast<Player>().First(p => p.playerName == "Ann").gameObject);
+            Until(() => !World.Shows("[box] Ann"));
+            Assert.True(World.Shows("[box] Bob"));
+            host.Do("click next level");
+            Until(() => World.Shows("[box] Bob") && World.Row("Bob", 4) == "Bob | 0 | 0 | 2");
 
             try
             {

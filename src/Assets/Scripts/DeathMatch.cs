@@ -144,7 +144,7 @@ public class DeathMatch : GameType {
             if (GUILayout.Button("SPAWN!")) {
                 if (shipSelectionIndex >= 0 && shipSelectionIndex < names.Length) {
                     if (Network.isServer) {
-                        OnPlayerPressedSpawn(game.localPlayer.networkView.viewID, names[shipSelectionIndex]);
+                        OnPlayerPressedSpawn(game.localPlayer.networkView.viewID, names[shipSelectionIndex], new NetworkMessageInfo());
                     }
                     else {
                         networkView.RPC("OnPlayerPressedSpawn", RPCMode.Server, game.localPlayer.networkView.viewID, names[shipSelectionIndex]);
@@ -184,9 +184,9 @@ public class DeathMatch : GameType {
     }
 
     [RPC]
-    void OnPlayerPressedSpawn(NetworkViewID playerNid, string shipName) {
+    void OnPlayerPressedSpawn(NetworkViewID playerNid, string shipName, NetworkMessageInfo info) {
         Player player = NetworkView.Find(playerNid).gameObject.GetComponent<Player>();
-        if (Network.isServer && game.currentState == Game.State.Running && player.currentShip == null) {
+        if (Network.isServer && game.currentState == Game.State.Running && player.currentShip == null && player.networkView.owner == info.sender) {
             Vector3 pos; Quaternion rot;
             GameObject shipPrefab = shipList.GetShipPrefab(shipName);
             getSpawningLocation(out pos, out rot, shipPrefab.renderer.bounds.extents.magnitude);
@@ -310,6 +310,13 @@ public class DeathMatch : GameType {
                     stream.Serialize(ref stats.winner);
 
                     scoreBoard.Add(stats);
+                }
+                else {
+                    // a player not known here yet: its values are read all the same, so the ones after it stay in place
+                    PlayerStats unknown = new PlayerStats(null);
+                    stream.Serialize(ref unknown.kills);
+                    stream.Serialize(ref unknown.deaths);
+                    stream.Serialize(ref unknown.winner);
                 }
             }
             ConstructScoreboard();

@@ -273,7 +273,7 @@ public class TeamDeathMatch : GameType {
 			// change team button
 			if (GUILayout.Button("Change team")) {
 				if (Network.isServer) {
-					OnPlayerPressedChangeTeam(game.localPlayer.networkView.viewID);
+					OnPlayerPressedChangeTeam(game.localPlayer.networkView.viewID, new NetworkMessageInfo());
 				} else {
 					this.networkView.RPC("OnPlayerPressedChangeTeam", RPCMode.Server, game.localPlayer.networkView.viewID);
 				}
@@ -314,7 +314,7 @@ public class TeamDeathMatch : GameType {
 				if (GUILayout.Button("SPAWN!")) {
 					if (shipSelectionIndex >= 0 && shipSelectionIndex < shipNames.Length) {
 						if (Network.isServer) {
-							OnPlayerPressedSpawn(game.localPlayer.networkView.viewID, shipNames[shipSelectionIndex]);
+							OnPlayerPressedSpawn(game.localPlayer.networkView.viewID, shipNames[shipSelectionIndex], new NetworkMessageInfo());
 						} else {
 							this.networkView.RPC("OnPlayerPressedSpawn", RPCMode.Server, game.localPlayer.networkView.viewID, shipNames[shipSelectionIndex]);
 						}
@@ -411,10 +411,11 @@ public class TeamDeathMatch : GameType {
 	}
 	
 	[RPC]
-	void OnPlayerPressedSpawn(NetworkViewID playerNid, string shipName) {
+	void OnPlayerPressedSpawn(NetworkViewID playerNid, string shipName, NetworkMessageInfo info) {
 		Player player = NetworkView.Find(playerNid).gameObject.GetComponent<Player>();
 
-		if (Network.isServer && game.currentState == Game.State.Running && player.currentShip == null) {
+		if (Network.isServer && game.currentState == Game.State.Running && player.currentShip == null && player.networkView.owner == info.sender
+			&& (GetPlayerTeam(player) == 1 ? team1 : team2).resources >= shipList.GetShipPrefab(shipName).GetComponent<Ship>().price) {
 			Vector3 spawningLocation;
 			Quaternion rotation;
 
@@ -442,8 +443,9 @@ public class TeamDeathMatch : GameType {
 	}
 	
 	[RPC]
-	void OnPlayerPressedChangeTeam(NetworkViewID playerNid) {
+	void OnPlayerPressedChangeTeam(NetworkViewID playerNid, NetworkMessageInfo info) {
 		Player player = NetworkView.Find(playerNid).gameObject.GetComponent<Player>();
+		if (player.networkView.owner != info.sender) return;
 		
 		foreach (PlayerStats pInfo in scoreBoard) {
 			if (pInfo.player == player) {
@@ -654,6 +656,12 @@ public class TeamDeathMatch : GameType {
 					}
 					
 					scoreBoard.Add(pInfo);
+				} else {
+					// a player not known here yet: its values are read all the same, so the ones after it stay in place
+					PlayerStats unknown = new PlayerStats(null);
+					stream.Serialize(ref unknown.score);
+					stream.Serialize(ref unknown.deaths);
+					stream.Serialize(ref unknown.teamId);
 				}
 			}
 			

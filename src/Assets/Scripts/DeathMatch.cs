@@ -15,8 +15,8 @@ public class DeathMatch : GameType {
         public int deaths;
         public bool winner;
     }
-    private System.Collections.Generic.List<Player> players = new System.Collections.Generic.List<Player>();
-    private System.Collections.Generic.List<PlayerStats> scoreBoard = new System.Collections.Generic.List<PlayerStats>();
+    private List<Player> players = new List<Player>();
+    private List<PlayerStats> scoreBoard = new List<PlayerStats>();
     private ShipList shipList;
     private int shipSelectionIndex = -1;
     private Game game;
@@ -36,10 +36,10 @@ public class DeathMatch : GameType {
     void Start() {
         base.Start();
 
-        GameObject ps = GameObject.Find("Main");
-        game = ps.GetComponent<Game>();
+        GameObject main = GameObject.Find("Main");
+        game = main.GetComponent<Game>();
 
-        shipList = ps.GetComponent<ShipList>();
+        shipList = main.GetComponent<ShipList>();
 
         players.AddRange(FindObjectsOfType(typeof(Player)) as Player[]);
         foreach (Player p in players) {
@@ -48,8 +48,8 @@ public class DeathMatch : GameType {
 
         ConstructScoreboard();
 
-        Hud h = ps.GetComponent<Hud>();
-        h.minimapCamera.orthographicSize = Mathf.Max(gameArea.bounds.extents.x, gameArea.bounds.extents.z);
+        Hud hud = main.GetComponent<Hud>();
+        hud.minimapCamera.orthographicSize = Mathf.Max(gameArea.bounds.extents.x, gameArea.bounds.extents.z);
         killLimit = game.CurrentSettings["Kill Limit"];
         timeLimit = game.CurrentSettings["Time Limit (seconds)"];
         scoreBoardDisplayTime = game.CurrentSettings["Stay in scoreboard (seconds)"];
@@ -96,14 +96,14 @@ public class DeathMatch : GameType {
                 if (scoreBoardDisplayTime < 0.0f) {
                     scoreBoardDisplayTime = 0.0f;
                 }
-                System.TimeSpan ts = System.TimeSpan.FromSeconds(scoreBoardDisplayTime);
+                TimeSpan ts = TimeSpan.FromSeconds(scoreBoardDisplayTime);
                 scoreboardUI.footerMessage = "Next round/level in " + ts.Hours.ToString() + ":" + ts.Minutes.ToString() + ":" + ts.Seconds.ToString();
             }
             else {
-                System.TimeSpan ts = System.TimeSpan.FromSeconds(Time.timeSinceLevelLoad);
+                TimeSpan ts = TimeSpan.FromSeconds(Time.timeSinceLevelLoad);
                 scoreboardUI.footerMessage = ts.Hours.ToString() + ":" + ts.Minutes.ToString() + ":" + ts.Seconds.ToString();
                 if (timeLimit > 0.0f) {
-                    ts = System.TimeSpan.FromSeconds(timeLimit);
+                    ts = TimeSpan.FromSeconds(timeLimit);
                     scoreboardUI.footerMessage += " / " + ts.Hours.ToString() + ":" + ts.Minutes.ToString() + ":" + ts.Seconds.ToString();
                 }
             }
@@ -221,15 +221,15 @@ public class DeathMatch : GameType {
 
     public void OnNewPlayer(Player player) {
         if (Network.isServer) {
-            string originalName = player.playerName;
+            string name = player.playerName;
             int count = 2;
-            while (playerWithNameExists(originalName)) {
-                originalName = player.playerName + count;
+            while (playerWithNameExists(name)) {
+                name = player.playerName + count;
                 count++;
             }
 
-            if (originalName != player.playerName) {
-                player.playerName = originalName;
+            if (name != player.playerName) {
+                player.playerName = name;
             }
 
             messaging.SendToAll(player.playerName + " joined the game");

@@ -9,8 +9,8 @@ public class AreaLimitsHandler : MonoBehaviour {
     public float damageOutsidePerSecond = 5.0f;
     public float damageInterval = 1.0f;
     void Start() {
-        GameObject ps = GameObject.Find("Main");
-        messaging = ps.GetComponent<Messaging>();
+        GameObject main = GameObject.Find("Main");
+        messaging = main.GetComponent<Messaging>();
         InvokeRepeating("DamageUpdate", damageInterval, damageInterval);
     }
 
@@ -29,17 +29,17 @@ public class AreaLimitsHandler : MonoBehaviour {
         DamageTaker dt = other.GetComponent<DamageTaker>();
         if (dt != null) {
             damageTakersOutside.Remove(dt);
-            Player pp = dt.transform.root.GetComponent<Ship>().pilotingPlayer;
-            if (pp != null) {
-                bool found = true;
-                foreach (DamageTaker dtt in this.damageTakersOutside) {
-                    if (pp == dtt.transform.root.GetComponent<Ship>().pilotingPlayer) {
-                        found = false;
+            Player pilot = dt.transform.root.GetComponent<Ship>().pilotingPlayer;
+            if (pilot != null) {
+                bool allInside = true;
+                foreach (DamageTaker outside in this.damageTakersOutside) {
+                    if (pilot == outside.transform.root.GetComponent<Ship>().pilotingPlayer) {
+                        allInside = false;
                         break;
                     }
                 }
-                if (found) {
-                    playersOutside.Remove(pp);
+                if (allInside) {
+                    playersOutside.Remove(pilot);
                 }
             }
         }
@@ -50,10 +50,10 @@ public class AreaLimitsHandler : MonoBehaviour {
         DamageTaker dt = other.GetComponent<DamageTaker>();
         if (dt != null) {
             damageTakersOutside.Add(dt);
-            Player pp = dt.transform.root.GetComponent<Ship>().pilotingPlayer;
-            if (pp != null && !playersOutside.Contains(pp)) {
-                messaging.SendTo("Warning, leaving safe area, micrometeoroid damage imminent!", pp.networkView.viewID);
-                playersOutside.Add(pp);
+            Player pilot = dt.transform.root.GetComponent<Ship>().pilotingPlayer;
+            if (pilot != null && !playersOutside.Contains(pilot)) {
+                messaging.SendTo("Warning, leaving safe area, micrometeoroid damage imminent!", pilot.networkView.viewID);
+                playersOutside.Add(pilot);
             }
         }
     }

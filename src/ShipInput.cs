@@ -35,7 +35,7 @@ public class ShipInput : MonoBehaviour
 		get
 		{
 			return m_horizontalMove
-				/ (float)0x7FFF; // largest positive 16 bit number
+				/ (float)short.MaxValue;
 		}
 	}
 	
@@ -44,7 +44,7 @@ public class ShipInput : MonoBehaviour
 		get
 		{
 			return m_verticalMove
-				/ (float)0x7FFF; // largest positive 16 bit number
+				/ (float)short.MaxValue;
 		}
 	}
 	
@@ -53,7 +53,7 @@ public class ShipInput : MonoBehaviour
 		get
 		{
 			return m_turn
-				/ (float)0x7FFF; // largest positive 16 bit number
+				/ (float)short.MaxValue;
 		}
 	}
 	
@@ -74,13 +74,13 @@ public class ShipInput : MonoBehaviour
 
 			
 			m_horizontalMove = (short)Mathf.RoundToInt(Mathf.Clamp(Input.GetAxis("Horizontal"), -1f, 1f)
-				* 0x7FFF); // largest positive 16 bit number
+				* short.MaxValue);
 			m_verticalMove = (short)Mathf.RoundToInt(Mathf.Clamp(Input.GetAxis("Vertical"), -1f, 1f)
-				* 0x7FFF); // largest positive 16 bit number
+				* short.MaxValue);
 			m_turn = (short)Mathf.RoundToInt(Mathf.Clamp(Input.GetAxis("Turn"), -1f, 1f)
-				* 0x7FFF); // largest positive 16 bit number
-			m_button[0] = Camera.main.pixelRect.Contains(Input.mousePosition) ? Input.GetMouseButton((int)Button.Fire) : false;
-			m_button[1] = Camera.main.pixelRect.Contains(Input.mousePosition) ? Input.GetMouseButton((int)Button.Secondary) : false;
+				* short.MaxValue);
+			m_button[0] = Camera.main.pixelRect.Contains(Input.mousePosition) && Input.GetMouseButton((int)Button.Fire);
+			m_button[1] = Camera.main.pixelRect.Contains(Input.mousePosition) && Input.GetMouseButton((int)Button.Secondary);
 		}
 		else if (shipControlsDisabled)
 		{

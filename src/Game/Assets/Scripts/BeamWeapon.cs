@@ -48,10 +48,9 @@ public class BeamWeapon : Weapon {
             firing = false;
             rechargeTimer = 0;
         }
-        Vector3 dir = transform.forward;
-        beamRay = new Ray(transform.position, dir);
+        beamRay = new Ray(transform.position, transform.forward);
         beam.SetPosition(0, transform.position);
-        loading = rechargeTimer < rechargeTime ? true : false;
+        loading = rechargeTimer < rechargeTime;
     }
 
     void FixedUpdate() {

@@ -4,7 +4,7 @@ using System;
 public class DamageTaker : MonoBehaviour {
     private Ship ship;
     private Player m_lastHitBy;
-    private System.Object lockThis = new System.Object();
+    private object lockThis = new object();
 
     private float m_health = 100.0f;
     private float m_previoushealth = 100.0f;

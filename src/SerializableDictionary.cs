@@ -7,10 +7,6 @@ using System.Xml.Schema;
 [XmlRoot("dictionary")]
 public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>, IXmlSerializable
 {
-	public SerializableDictionary(){
-		
-	}
-
     public XmlSchema GetSchema() { return null; }
     
     public void ReadXml(XmlReader reader)

@@ -3,9 +3,6 @@ using UnityEngine;
 
 public class LevelSettings : SerializableDictionary<string, int>
 {
-    public LevelSettings()
-    {
-    }
 }
 
 /**

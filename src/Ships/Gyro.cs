@@ -2,7 +2,4 @@ using UnityEngine;
 
 public class Gyro : DamageTaker
 {
-    public Gyro()
-    {
-    }
 }

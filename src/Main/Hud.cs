@@ -238,14 +238,14 @@ public class Hud : MonoBehaviour
 	}
     
     private Queue<Color> savedColors = new Queue<Color>();
-    private void SetAndSaveColors(Transform arg)
+    private void SetAndSaveColors(Transform root)
     {
-        if (arg.renderer && arg.renderer.materials != null)
+        if (root.renderer && root.renderer.materials != null)
         {
-            foreach (Material m in arg.renderer.materials)
+            foreach (Material m in root.renderer.materials)
             {
                 savedColors.Enqueue(m.color);
-                DamageTaker mainHealth = arg.GetComponent<DamageTaker>();
+                DamageTaker mainHealth = root.GetComponent<DamageTaker>();
                 if (mainHealth == null)
                 {
                     mainHealth = localPlayer.currentShip.GetComponent<DamageTaker>();
@@ -253,22 +253,22 @@ public class Hud : MonoBehaviour
                 m.color = Color.Lerp(damageViewZeroHealthColor, damageViewFullHealthColor, mainHealth.MaxHealth != 0 ? mainHealth.Health / mainHealth.MaxHealth : 0);
             }
         }
-        foreach (Transform child in arg)
+        foreach (Transform child in root)
         {
             SetAndSaveColors(child);
         }
     }
 
-    private void RestoreColors(Transform arg)
+    private void RestoreColors(Transform root)
     {
-        if (arg.renderer && arg.renderer.materials != null)
+        if (root.renderer && root.renderer.materials != null)
         {
-            foreach (Material m in arg.renderer.materials)
+            foreach (Material m in root.renderer.materials)
             {
                 m.color = savedColors.Dequeue();
             }
         }
-        foreach (Transform child in arg)
+        foreach (Transform child in root)
         {
             RestoreColors(child);
         }
